@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using BepInEx;
 using HarmonyLib;
+using UnityEngine;
 using Xunit;
 
 // The patches keep their state in static fields, so the tests run one after another in this class.
@@ -23,6 +24,22 @@ public class DrillModTests
         wakeLog = log.ToString();
     }
 
+    InventoryItem rock = new() { name = "Rock" }, drill;
+    UseInventory use = new();
+    Hotbar hotbar;
+
+    // Muck's part: the game's items, and the player with a drill selected, its render at rest.
+    public DrillModTests()
+    {
+        ItemManager.Instance = new() { gameItems = [rock, new() { name = "Wood" }] };
+        ItemManager.Instance.InitAllItems();
+        use.Awake();
+        drill = ItemManager.Instance.allItems[2];
+        hotbar = new() { items = [drill, rock] };
+        hotbar.UpdateHotbar();
+        use.renderTransform.localPosition = drill.positionOffset;
+    }
+
     [Fact]
     public void LoadingThePluginAppliesEveryPatch()
     {
@@ -30,5 +47,14 @@ public class DrillModTests
         var patched = Harmony.GetAllPatchedMethods().ToList();
         Assert.Equal(6, patched.Count);
         Assert.All(patched, method => Assert.Equal(new[] { "renrabex.plugins.drillmod" }, Harmony.GetPatchInfo(method).Owners));
+    }
+
+    [Fact]
+    public void DrillsJoinTheGameItemsUnderTheNextFreeIds()
+    {
+        Assert.Equal([0, 1, 2, 3], ItemManager.Instance.allItems.Keys);
+        Assert.Equal(["Rock", "Wood", "Iron Drill", "Mithril Drill"], ItemManager.Instance.allItems.Values.Select(item => item.name));
+        Assert.All(ItemManager.Instance.allItems, pair => Assert.Equal(pair.Key, pair.Value.id));
+        Assert.Equal("drillsound", Traverse.CreateWithType("Mod.Patches").Field<AudioClip>("drillSound").Value.name);
     }
 }
