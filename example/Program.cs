@@ -2,6 +2,7 @@
 using System.Reflection;
 using BepInEx;
 using UnityEngine;
+using static OtherInput;
 
 // BepInEx's chainloader: the class marked [BepInPlugin] is created and woken.
 var plugin = Assembly.Load("DrillMod").GetTypes().Single(t => t.GetCustomAttribute<BepInPlugin>() != null);
@@ -34,7 +35,7 @@ void Frames(string what, int count, Action action)
         Time.deltaTime = 1f / 16;
         action();
         MonoBehaviour.StepCoroutines();
-        Console.WriteLine($"  render at {use.renderTransform.localPosition}, spun {use.renderTransform.localEulerAngles.x}, hits {use.hitBox.hits}, sound playing {use.eatSfx.isPlaying}, game's swings {use.swings}");
+        Console.WriteLine($"  render {use.renderTransform.localPosition}, spun {use.renderTransform.localEulerAngles.x}, hits {use.hitBox.hits}, sound {use.eatSfx.isPlaying}, game's swings {use.swings}");
     }
 }
 
@@ -47,7 +48,7 @@ hotbar.UpdateHotbar();
 Frames("hotbar switched to Rock", 2, () => { });
 Frames("use with Rock", 1, use.Use);
 
-foreach (var state in new[] { OtherInput.CraftingState.Workbench, OtherInput.CraftingState.Workbench, OtherInput.CraftingState.Inventory })
+foreach (var state in new[] { CraftingState.Workbench, CraftingState.Workbench, CraftingState.Inventory })
 {
     OtherInput.Instance.craftingState = state;
     crafting.OpenTab(1);

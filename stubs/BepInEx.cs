@@ -1,14 +1,15 @@
 // Stand-in for BepInEx, the mod loader, which is not rebuilt: the plug-in attribute and base class.
 using System;
 using System.Reflection;
-using BepInEx.Logging;
 
 namespace BepInEx
 {
     [AttributeUsage(AttributeTargets.Class)]
-    public class BepInPlugin(string GUID, string Name, string Version) : Attribute
+    public class BepInPlugin : Attribute
     {
-        public string GUID = GUID, Name = Name, Version = Version;
+        public string Name;
+
+        public BepInPlugin(string GUID, string Name, string Version) => this.Name = Name;
     }
 
     public class BaseUnityPlugin : UnityEngine.MonoBehaviour
@@ -17,10 +18,7 @@ namespace BepInEx
 
         protected BaseUnityPlugin() => Logger = new ManualLogSource(GetType().GetCustomAttribute<BepInPlugin>().Name);
     }
-}
 
-namespace BepInEx.Logging
-{
     public class ManualLogSource(string sourceName)
     {
         public void LogInfo(object data) => Console.WriteLine($"[Info   :{sourceName}] {data}");

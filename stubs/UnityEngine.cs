@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine (UnityEngine), which is not rebuilt: only what Drill Mod calls,
-// and what whoever plays the engine needs, Time.deltaTime and stepping the coroutines once a frame.
+// Stand-in for the Unity engine, which is not rebuilt: only what Drill Mod calls, and what the
+// host needs to set Time.deltaTime and step the coroutines once a frame.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -21,7 +21,7 @@ namespace UnityEngine
     {
         static readonly List<IEnumerator> running = new();
 
-        // Runs the first step at once; StepCoroutines runs the next step of each once a frame.
+        // The first step runs at once, the next ones once a frame.
         public void StartCoroutine(IEnumerator routine)
         {
             if (routine.MoveNext()) running.Add(routine);
@@ -47,7 +47,7 @@ namespace UnityEngine
             assets.Where(a => a.GetProperty("type").GetString() == typeof(T).Name).Select(Create<T>).ToArray();
 
         public T LoadAsset<T>(string name) where T : Object =>
-            assets.Where(a => a.GetProperty("path").GetString() == name).Select(Create<T>).FirstOrDefault();
+            Create<T>(assets.First(a => a.GetProperty("path").GetString() == name));
 
         static T Create<T>(JsonElement asset) => asset.GetProperty("fields").Deserialize<T>(options);
     }
