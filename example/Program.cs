@@ -48,7 +48,7 @@ hotbar.UpdateHotbar();
 Frames("hotbar switched to Rock", 2, () => { });
 Frames("use with Rock", 1, use.Use);
 
-foreach (var state in new[] { CraftingState.Workbench, CraftingState.Workbench, CraftingState.Inventory })
+foreach (var state in new[] { CraftingState.Inventory, CraftingState.Workbench, CraftingState.Workbench })
 {
     OtherInput.Instance.craftingState = state;
     crafting.OpenTab(1);
