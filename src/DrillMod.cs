@@ -24,10 +24,8 @@ namespace Mod
             // Single throws unless exactly one embedded resource name ends with fileName.
             var resourceName = assembly.GetManifestResourceNames().Single(str => str.EndsWith(fileName));
 
-            using (var stream = assembly.GetManifestResourceStream(resourceName))
-            {
-                return AssetBundle.LoadFromStream(stream);
-            }
+            // The stream stays open: Unity reads the bundle's assets from it after LoadFromStream.
+            return AssetBundle.LoadFromStream(assembly.GetManifestResourceStream(resourceName));
         }
     }
     
@@ -106,6 +104,7 @@ namespace Mod
                 lerp += Time.deltaTime * 4f;
                 yield return null;
             }
+            instance.renderTransform.localPosition = endpos;
         }
 
         [HarmonyPatch(typeof(UseInventory), "Use")]

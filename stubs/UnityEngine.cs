@@ -35,13 +35,15 @@ namespace UnityEngine
     }
 
     // The bundle is JSON here: a list of assets, each with its path, its type's name and its fields.
+    // As in Unity, the assets are read from the stream when first loaded, so it must stay open.
     public class AssetBundle
     {
         static readonly JsonSerializerOptions options = new() { IncludeFields = true, Converters = { new JsonStringEnumConverter() } };
-        JsonElement[] assets;
+        Stream stream;
+        JsonElement[] loaded;
+        JsonElement[] assets => loaded ??= JsonSerializer.Deserialize<JsonElement[]>(stream);
 
-        public static AssetBundle LoadFromStream(Stream stream) =>
-            new() { assets = JsonSerializer.Deserialize<JsonElement[]>(stream) };
+        public static AssetBundle LoadFromStream(Stream stream) => new() { stream = stream };
 
         public T[] LoadAllAssets<T>() where T : Object =>
             assets.Where(a => a.GetProperty("type").GetString() == typeof(T).Name).Select(Create<T>).ToArray();

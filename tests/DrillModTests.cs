@@ -112,11 +112,10 @@ public class DrillModTests
         Frames(4, () => { });
         Assert.Equal(new(1, 0, 0), use.renderTransform.localPosition);
         Frames(6, use.Use);
-        var drilled = use.renderTransform.localPosition;
         use.UseButtonUp();
         Assert.False(use.eatSfx.isPlaying);
         Frames(4, () => { });
-        Assert.Equal(Vector3.Lerp(drilled, drill.positionOffset, 0.75f), use.renderTransform.localPosition);
+        Assert.Equal(drill.positionOffset, use.renderTransform.localPosition);
         Frames(3, use.Use);
         Assert.Equal(1, use.hitBox.hits);
     }
